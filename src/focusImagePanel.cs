@@ -64,7 +64,7 @@ public class focusImagePanel : MonoBehaviour {
         txt_des_horizontal.GetComponent<Text>().text = _des;
         txt_des_vertical.GetComponent<Text>().text = _des;
 
-        var photos = mr.getPhotosByFood(food_entity.id);
+        var photos = mr.getFoodPhotos(food_entity.id);
         photo_set_collection.Clear();
         for (int i = 0; i < photos.Count; i++) {
             mr.photoSet _set = new mr.photoSet();
