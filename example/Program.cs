@@ -129,7 +129,7 @@ public static class Program {
         state(fsm, "broadcast_to", action<BroadcastEvent>(a => { a.broadcastEvent = "PING"; a.gameObject = panel; a.sendToChildren = true; a.excludeSelf = true; }));
         state(fsm, "finish", action<FinishFSM>(a => { }));
         state(fsm, "forward_all", action<ForwardAllEvents>(a => a.exceptThese = new[] { FsmEvent.Finished, e("IDLE") }));
-        state(fsm, "forward", action<ForwardEvent>(a => a.eventsToForward = new[] { e("PING") }));
+        state(fsm, "forward", action<ForwardEvent>(a => a.eventsToForward = new[] { e("PING"), e("BONE") }));
         state(fsm, "spine_event", action<SpineEventAction>(a => {
             a.animationName = new FsmString();
             a.eventName = new FsmString();
@@ -149,6 +149,7 @@ public static class Program {
         foreach (var name in new[] { "broadcast", "broadcast_to", "finish", "forward_all", "forward", "spine_event", "spine_condition", "bone", "slot", "idle" }) {
             fsm.GlobalTransitions[name.ToUpper()] = name;
         }
+        fsm.GlobalTransitions["STEP"] = "stepped";
         var receiver = make("fsm_receiver", panel).AddComponent<PlayMakerFSM>();
         receiver.FsmName = "receiver";
         state(receiver.Fsm, "idle", null, null);
@@ -156,6 +157,7 @@ public static class Program {
         state(receiver.Fsm, "got_hello", null, null);
         receiver.Fsm.GlobalTransitions["PING"] = "got_ping";
         receiver.Fsm.GlobalTransitions["HELLO"] = "got_hello";
+        receiver.Fsm.GlobalTransitions["IDLE"] = "idle";
 
         var control = make("baseControl", panel).AddComponent<baseControl>();
         control.img = with<Image>(make("img", control.gameObject));
