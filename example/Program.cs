@@ -18,7 +18,7 @@ public static class Program {
   type OBJECT TEXT         types into an input field
   toggle OBJECT on|off     sets a toggle
   turn portrait|landscape  turns the device
-  camera FILE|none         the picture the camera hands back; gallery FILE|none the same for the gallery
+  camera FILE|none         the picture the camera hands back; video FILE|none and gallery FILE|none the same
   event FSMNAME EVENT      sends an event to an FSM (FSM: the cat's, receiver: the second one)
   wait SECONDS             runs the frames of that span
   show                     what the screen holds
@@ -289,6 +289,7 @@ public static class Program {
                     Screen.orientation = landscape ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
                     break;
                 case "camera": NativeCamera.picture = words[1] == "none" ? null : Path.GetFullPath(words[1]); break;
+                case "video": NativeCamera.video = words[1] == "none" ? null : Path.GetFullPath(words[1]); break;
                 case "gallery": NativeGallery.image = words[1] == "none" ? null : Path.GetFullPath(words[1]); break;
                 case "event":
                     Engine.scene.SelectMany(o => o.GetComponents<PlayMakerFSM>()).First(f => f.FsmName == words[1]).Fsm.Event(FsmEvent.GetFsmEvent(words[2]));

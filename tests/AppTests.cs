@@ -243,7 +243,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J12_a_new_surprise_link_shows_the_button_and_opens_after_confirming() {
+    public async System.Threading.Tasks.Task J12_a_new_surprise_link_shows_the_button_and_opens_after_confirming() {
         var service = webservice.start(Host.proxy_port, "https://example.org/today");
         try {
             Host.start();
@@ -255,7 +255,7 @@ public class AppTests {
             Assert.False(Host.find("btnSurprise").activeSelf);
         }
         finally {
-            service.StopAsync().Wait();
+            await service.StopAsync();
         }
     }
 
