@@ -43,8 +43,7 @@ namespace UnityEngine {
 
     public class Sprite : Object {
         public Texture2D texture;
-        public Rect rect;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return new Sprite { texture = texture, rect = rect }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return new Sprite { texture = texture }; }
     }
 
     public class Canvas : Behaviour {
