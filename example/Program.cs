@@ -276,6 +276,7 @@ public static class Program {
     /// <summary>Carries out one typed command; false on quit.</summary>
     public static bool Do(string line) {
         var words = line.Trim().Split(' ', 3);
+        string file() { return words[1] == "none" ? null : Path.GetFullPath(words[1]); }
         try {
             switch (words[0]) {
                 case "tap": find(words[1]).SendMessage(words[2]); break;
@@ -288,9 +289,9 @@ public static class Program {
                     Input.deviceOrientation = landscape ? DeviceOrientation.LandscapeLeft : DeviceOrientation.Portrait;
                     Screen.orientation = landscape ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
                     break;
-                case "camera": NativeCamera.picture = words[1] == "none" ? null : Path.GetFullPath(words[1]); break;
-                case "video": NativeCamera.video = words[1] == "none" ? null : Path.GetFullPath(words[1]); break;
-                case "gallery": NativeGallery.image = words[1] == "none" ? null : Path.GetFullPath(words[1]); break;
+                case "camera": NativeCamera.picture = file(); break;
+                case "video": NativeCamera.video = file(); break;
+                case "gallery": NativeGallery.image = file(); break;
                 case "event":
                     Engine.scene.SelectMany(o => o.GetComponents<PlayMakerFSM>()).First(f => f.FsmName == words[1]).Fsm.Event(FsmEvent.GetFsmEvent(words[2]));
                     break;
@@ -323,7 +324,7 @@ public static class Program {
         if (go.GetComponent<AspectRatioFitter>() is AspectRatioFitter fitter) parts.Add("aspect " + fitter.aspectRatio);
         if (go.GetComponent<SkeletonAnimation>() is SkeletonAnimation skeleton && skeleton.valid) {
             parts.Add("animation " + skeleton.state.GetCurrent(0));
-            foreach (var s in skeleton.skeleton.slots) parts.Add("slot " + s.Name + " " + (s.Attachment ?? "(none)") + " RGBA(" + s.r + ", " + s.g + ", " + s.b + ", " + s.a + ")");
+            foreach (var s in skeleton.skeleton.slots) parts.Add("slot " + s.Name + " " + (s.Attachment ?? "(none)") + " " + new Color(s.r, s.g, s.b, s.a));
         }
         if (go.GetComponent<SkeletonUtilityBone>() is SkeletonUtilityBone bone) parts.Add("bone " + bone.mode + " position " + bone.position + " rotation " + bone.rotation + " alpha " + bone.overrideAlpha);
         foreach (var fsm in go.GetComponents<PlayMakerFSM>()) {

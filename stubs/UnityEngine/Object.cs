@@ -239,7 +239,8 @@ namespace UnityEngine {
         internal static int frame;
         public static float frame_time = 0.02f;
 
-        public static IEnumerable<GameObject> scene { get { return objects.Where(o => o != null); } }
+        /// <summary>The live objects: a destroyed one leaves the list at the end of its frame.</summary>
+        public static IEnumerable<GameObject> scene { get { return objects; } }
 
         public static void Reset() {
             foreach (var o in objects) o.destroyed = true;
@@ -258,8 +259,7 @@ namespace UnityEngine {
         }
 
         static IEnumerable<Behaviour> live() {
-            return objects.ToArray().Where(o => !o.destroyed && o.activeInHierarchy)
-                .SelectMany(o => o.components.ToArray()).OfType<Behaviour>().Where(b => b.enabled && !b.destroyed && b.gameObject.activeInHierarchy);
+            return objects.ToArray().SelectMany(o => o.components.ToArray()).OfType<Behaviour>().Where(b => b.enabled && b.gameObject.activeInHierarchy);
         }
 
         /// <summary>Game time runs as fast as it can, but in real time while a coroutine waits on a request.</summary>
