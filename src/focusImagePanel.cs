@@ -132,7 +132,7 @@ public class focusImagePanel : MonoBehaviour {
         if (open_main_scene) {
             mr.scene.lisping_cat_panel.SetActive(true);
         }
-        else {
+        else if (mr.scene.add_food_panel.activeSelf) {
             mr.scene.add_food_panel.GetComponent<addFoodPanel>().img_idx=photo_idx;
             mr.scene.add_food_panel.GetComponent<addFoodPanel>().renewView();
         }

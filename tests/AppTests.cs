@@ -229,6 +229,17 @@ public class AppTests {
     }
 
     [Fact]
+    public void A_detail_from_the_favourites_closes_past_a_closed_editor_with_fewer_photos() {
+        Host.start();
+        Host.food("One", photos: 1);
+        Host.food("Two", photos: 2);
+        Host.run("open food_edit_list", "tap bar_container[2] showEdit", "close add_food_panel", "close food_edit_list");
+        Host.run("open food_display_list", "tap bar_container[1] showDetail", "tap focus_img_panel btnNext", "tap focus_img_panel btnClosePanel");
+        Assert.False(Host.find("focus_img_panel").activeSelf);
+        Assert.Equal(new[] { "Two", "One" }, bars().Take(2));
+    }
+
+    [Fact]
     public void J11_turning_the_device_regroups_the_editor_and_switches_the_detail() {
         Host.start();
         Host.food("Apple pie", photos: 1);
