@@ -48,13 +48,13 @@ public class SpineRandomAnimation : MonoBehaviour
 		}
 		else
 		{
-			// Rerolls until the pick differs from the current name. animations must be non-empty
-			// and hold some other name, or this loop does not end.
+			// Rerolls until the pick differs from the current name; with no other name in
+			// animations, the current one is picked again.
 			do
 			{
 				ind = Random.Range(0, animations.Length);
 				rand = animations[ind];
-			} while (curr == rand);
+			} while (curr == rand && System.Array.Exists(animations, a => a != curr));
 		}
 
 		skeletonAnimation.state.AddAnimation(0, rand, false, 0f);
@@ -97,7 +97,7 @@ public class SpineRandomAnimation : MonoBehaviour
 			{
 				ind = Random.Range(0, animations.Length);
 				rand = animations[ind];
-			} while (curr == rand);
+			} while (curr == rand && System.Array.Exists(animations, a => a != curr));
 		}
 
 		skeletonAnimation.state.AddAnimation(entry.TrackIndex, rand, false, 0f);

@@ -14,7 +14,7 @@ public class SpineSequenceAnimation : MonoBehaviour
 
 	/// <summary>
 	/// Stays at -1 until StartDelayed sets it to 0. HandleStart advances it before queuing, so with
-	/// three names the order runs 0, 1, 2, 0, and so on.
+	/// three names the order runs 0, 1, 2, 0, and so on, or stops after 2 when loop is off.
 	/// </summary>
 	int index = -1;
 
@@ -48,6 +48,10 @@ public class SpineSequenceAnimation : MonoBehaviour
 		index++;
 		if (index >= animations.Length)
 		{
+			if (!loop)
+			{
+				return;
+			}
 			index = 0;
 		}
 

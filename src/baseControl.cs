@@ -99,21 +99,24 @@ public class baseControl : MonoBehaviour {
         public static string getLispingCatAd = "getLispingCatAd";
     }
 
+    static string _web_root = "http://webservice.example/";
+    static string _webservice_root;
+
     public static string web_root {
         get {
-            return "http://webservice.example/";
+            return _web_root;
         }
         set {
-            webservice_root = value;
+            _web_root = value;
         }
     }
 
     public static string webservice_root {
         get {
-            return web_root + "WSApp.asmx/";
+            return _webservice_root ?? web_root + "WSApp.asmx/";
         }
         set {
-            webservice_root = value;
+            _webservice_root = value;
         }
     }
 

@@ -38,9 +38,8 @@ public class dataService : MonoBehaviour {
 
     // Use this for initialization
     void Start() {
-        // Replaces the Awake instance with a plain object made by the constructor, which opens the
-        // static connection.
-        instance = new dataService("lisping_cat");
+        // The constructor opens the static connection; instance stays the component from Awake.
+        new dataService("lisping_cat");
         // Seeds the tables only once, keyed on mr.is_db_created.
         if (mr.is_db_created == 0) {
             instance.initializeDatabase();

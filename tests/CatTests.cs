@@ -32,13 +32,15 @@ public class CatTests {
     }
 
     [Fact]
-    public void Random_animation_with_repeats_allowed_picks_the_same_one_again() {
+    public void Random_animation_picks_the_same_one_again_when_repeats_are_allowed_or_there_is_no_other() {
         var random = Host.get<SpineRandomAnimation>("lisping_cat");
         random.animations = new[] { "blink" };
         random.allowRepeating = true;
         var names = started("lisping_cat", 3);
         Assert.True(names.Count > 3);
         Assert.All(names.Skip(1), n => Assert.Equal("blink", n));
+        random.allowRepeating = false;
+        Assert.True(started("lisping_cat", 3).Count > 3);
     }
 
     [Fact]
@@ -47,6 +49,9 @@ public class CatTests {
         var names = started("sequence_cat", 6);
         Assert.True(names.Count > 4);
         Assert.All(names.Zip(names.Skip(1)), pair => Assert.Equal(order[(System.Array.IndexOf(order, pair.First) + 1) % 3], pair.Second));
+        Host.get<SpineSequenceAnimation>("sequence_cat").loop = false;
+        names = started("sequence_cat", 6);
+        Assert.True(names.Count <= 3 && names.Last() == "wave");
     }
 
     [Fact]
@@ -118,6 +123,10 @@ public class CatTests {
         Engine.RunSeconds(0.7f);
         Assert.Equal("step", listen.eventName.Value);
         Assert.Equal("idle", cat);
+        listen.Reset();
+        Host.run("event FSM SPINE_EVENT");
+        skeleton().state.SetAnimation(0, "wave", false);
+        Assert.DoesNotContain("error", Host.run("wait 0.7"));
     }
 
     [Fact]

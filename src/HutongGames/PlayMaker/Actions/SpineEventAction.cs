@@ -61,7 +61,7 @@ namespace HutongGames.PlayMaker.Actions
       animationEnd = null;
       animationComplete = null;
 
-      events = null;
+      events = new List<AnimEvent>();
 
       spineEventName = null;
       sendEventName = null;

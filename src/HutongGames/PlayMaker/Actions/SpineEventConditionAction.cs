@@ -181,9 +181,10 @@ namespace HutongGames.PlayMaker.Actions
     {
       bool cond = true;
 
+      // A cleared track has no current entry; the one that ended stands in for it.
       if (animationName != string.Empty)
       {
-        if (animationName != skeleton.state.GetCurrent(trackEntry.TrackIndex).Animation.Name)
+        if (animationName != (skeleton.state.GetCurrent(trackEntry.TrackIndex) ?? trackEntry).Animation.Name)
         {
           cond = false;
         }
