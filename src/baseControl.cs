@@ -125,7 +125,7 @@ public class baseControl : MonoBehaviour {
     /// </summary>
     public static IEnumerator WaitForRequest(WWW www) {
         yield return www;
-        string htmlResponce = www.text.ToString();
+        string htmlResponce = www.text;
         string dataString = string.Empty;
         if (www.error == null) {
             var streamReader = new StringReader(htmlResponce);
@@ -152,7 +152,7 @@ public class baseControl : MonoBehaviour {
         WWW www = new WWW(webservice_root + webService.getLispingCatAd, form);
         StartCoroutine(WaitForRequest(www));
         yield return www;
-        string htmlResponce = www.text.ToString();
+        string htmlResponce = www.text;
         if (www.error == null) {
             var streamReader = new StringReader(htmlResponce);
             var reader = new XmlTextReader(streamReader);

@@ -26,10 +26,8 @@ public class dataService : MonoBehaviour {
         }
         #endregion
 
-        var conn = dbPath;
-
-        db = new SQLiteConnection(conn, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
-        Debug.Log(string.Format("Final PATH: {0}", conn));
+        db = new SQLiteConnection(dbPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
+        Debug.Log(string.Format("Final PATH: {0}", dbPath));
     }
 
     void Awake() {

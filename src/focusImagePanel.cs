@@ -184,7 +184,7 @@ public class focusImagePanel : MonoBehaviour {
         if (photo_set_collection.Count == 0) {
             return;
         }
-        img.GetComponent<AspectRatioFitter>().aspectRatio = (float)photo_set_collection[photo_idx].texture.width / (float)photo_set_collection[photo_idx].texture.height;
+        img.GetComponent<AspectRatioFitter>().aspectRatio = (float)photo_set_collection[photo_idx].texture.width / photo_set_collection[photo_idx].texture.height;
     }
 
     public void btnNextFrame() {    //下一個框框

@@ -108,11 +108,11 @@ public class foodDisplayList : MonoBehaviour
 
 		for (int i = 0; i < _set.Count; i++) 
 		{
-			GameObject _record = Instantiate(food_bar) as GameObject;
+			GameObject _record = Instantiate(food_bar);
 
 			_record.transform.SetParent(bar_container.transform);
 			_record.transform.localScale = new Vector3(1, 1, 1);
-			_record.GetComponent<foodDisplayRecord>().initizlizeData(_set[i]);
+			_record.GetComponent<foodDisplayRecord>().initializeData(_set[i]);
 		}
 
 		// Only advance the page after a non-empty fetch, so pressing the button again at the end

@@ -20,7 +20,7 @@ public class foodDisplayRecord : MonoBehaviour
 	private List<mr.MRPhoto> photo_collection = new List<mr.MRPhoto>();
 
 	// Use this for initialization
-	public void initizlizeData(mr.MRFood _food)
+	public void initializeData(mr.MRFood _food)
 	{
 		food_entity = _food;
 

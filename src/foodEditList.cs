@@ -183,11 +183,11 @@ public class foodEditList : MonoBehaviour
 		
 		for (int i = 0; i < food_list.Count; i++) 
 		{
-			GameObject _record = Instantiate(food_bar) as GameObject;
+			GameObject _record = Instantiate(food_bar);
 
 			_record.transform.SetParent(bar_container.transform);
 			_record.transform.localScale = new Vector3(1, 1, 1);
-			_record.GetComponent<foodEditRecord>().initizlizeData(food_list[i]);
+			_record.GetComponent<foodEditRecord>().initializeData(food_list[i]);
 		}
 
 		// Reset to the top a frame later, after the rebuilt list is laid out.

@@ -11,7 +11,7 @@ public class foodEditRecord : MonoBehaviour
 	private mr.MRFood food_entity;
 
 	// Use this for initialization
-	public void initizlizeData(mr.MRFood _food)
+	public void initializeData(mr.MRFood _food)
 	{
 		food_entity = _food;
 

@@ -131,13 +131,13 @@ public class mainTutorial : MonoBehaviour
 	{
 		// Adding a Canvas with overrideSorting lifts the button above the mask; stopFocusObject
 		// removes that Canvas to drop it back.
-		Canvas _canvas = _obj.transform.gameObject.AddComponent<Canvas>();
+		Canvas _canvas = _obj.AddComponent<Canvas>();
 		_canvas.overrideSorting = true;
 	}
 
 	public void stopFocusObject(GameObject _obj)
 	{
-		Canvas _canvas_comp = _obj.gameObject.GetComponent<Canvas>();
+		Canvas _canvas_comp = _obj.GetComponent<Canvas>();
 		Destroy(_canvas_comp);
 	}
 
