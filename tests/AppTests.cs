@@ -18,7 +18,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J1_first_start_seeds_the_foods_by_language_once_and_shows_the_main_panel() {
+    public void First_start_seeds_the_foods_by_language_once_and_shows_the_main_panel() {
         Host.start();
         var english = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "food_list_en.txt"));
         Assert.True(File.Exists(Path.Combine(Host.dir, "lisping_cat")));
@@ -39,7 +39,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J2_main_tutorial_walks_through_its_messages_with_the_cat_off_then_on() {
+    public void Main_tutorial_walks_through_its_messages_with_the_cat_off_then_on() {
         Host.start(tutorials_done: false);
         var fsm = mr.getFsm(mr.scene.lisping_cat, "FSM");
         Assert.False(fsm.enabled);
@@ -71,7 +71,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J3_edit_list_is_newest_first_and_its_tutorial_gates_adding_and_editing() {
+    public void Edit_list_is_newest_first_and_its_tutorial_gates_adding_and_editing() {
         Host.start();
         mr.is_tutorial_done = 0;
         Host.food("Apple pie");
@@ -92,7 +92,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J4_add_a_food_with_a_photo_and_the_list_shows_it_on_closing() {
+    public void Add_a_food_with_a_photo_and_the_list_shows_it_on_closing() {
         Host.start();
         Host.run("open food_edit_list", "tap food_edit_list showAddFood");
         Assert.True(Host.get<Toggle>("check_treasure").isOn);
@@ -120,7 +120,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J5_editing_saves_the_fields_and_inserts_only_the_new_photos() {
+    public void Editing_saves_the_fields_and_inserts_only_the_new_photos() {
         Host.start();
         var food = Host.food("Apple pie", photos: 1);
         Host.run("open food_edit_list", "tap bar_container[1] showEdit");
@@ -134,7 +134,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J6_a_food_and_its_photos_are_deleted_only_after_yes() {
+    public void A_food_and_its_photos_are_deleted_only_after_yes() {
         Host.start();
         var food = Host.food("Apple pie", photos: 2);
         Host.run("open food_edit_list", "tap bar_container[1] showEdit", "tap add_food_panel deleteFood", "close scene_confirm");
@@ -148,7 +148,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J7_editor_takes_photos_from_the_camera_and_the_gallery() {
+    public void Editor_takes_photos_from_the_camera_and_the_gallery() {
         Host.start();
         Host.run("open food_edit_list", "tap food_edit_list showAddFood");
         Assert.Equal("- / -", Host.text("txt_photo_count"));
@@ -175,7 +175,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J8_large_view_removes_a_stored_photo_after_confirming_and_hands_back_its_index() {
+    public void Large_view_removes_a_stored_photo_after_confirming_and_hands_back_its_index() {
         Host.start();
         var food = Host.food("Apple pie", photos: 3);
         Host.run("open food_edit_list", "tap bar_container[1] showEdit", "tap add_food_panel btnShowLargeImg", "tap large_img_panel btnPrevious");
@@ -190,7 +190,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J9_favourites_load_five_at_a_time_newest_first_with_their_main_photo() {
+    public void Favourites_load_five_at_a_time_newest_first_with_their_main_photo() {
         Host.start();
         Host.run("open food_display_list");
         Assert.Equal(new[] { "沒有最愛的食物。" }, bars());
@@ -210,7 +210,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J10_food_detail_starts_on_the_main_photo_and_cycles_photos_and_frames() {
+    public void Food_detail_starts_on_the_main_photo_and_cycles_photos_and_frames() {
         Host.start();
         Host.food("Apple pie", photos: 3, main: 1);
         Host.run("open food_display_list", "tap bar_container[1] showDetail");
@@ -240,7 +240,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J11_turning_the_device_regroups_the_editor_and_switches_the_detail() {
+    public void Turning_the_device_regroups_the_editor_and_switches_the_detail() {
         Host.start();
         Host.food("Apple pie", photos: 1);
         Host.run("open food_edit_list", "tap food_edit_list showAddFood", "turn landscape");
@@ -254,7 +254,7 @@ public class AppTests {
     }
 
     [Fact]
-    public async System.Threading.Tasks.Task J12_a_new_surprise_link_shows_the_button_and_opens_after_confirming() {
+    public async System.Threading.Tasks.Task A_new_surprise_link_shows_the_button_and_opens_after_confirming() {
         var service = webservice.start(Host.proxy_port, "https://example.org/today");
         try {
             Host.start();
@@ -281,7 +281,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J13_photo_check_buttons_list_the_photos_and_rebuild_the_first() {
+    public void Photo_check_buttons_list_the_photos_and_rebuild_the_first() {
         Host.start();
         var food = Host.food("Apple pie", photos: 1);
         Assert.Contains("Photo food_id: " + food.id, Host.run("tap baseControl btnT1"));
@@ -293,7 +293,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J14_banner_gap_is_50dp_at_the_screen_dpi_divided_by_the_parent_scale() {
+    public void Banner_gap_is_50dp_at_the_screen_dpi_divided_by_the_parent_scale() {
         Program.Build(Directory.CreateTempSubdirectory("lisping_").FullName, 480);
         Program.canvas.transform.localScale = new Vector3(2, 2, 1);
         Engine.RunFrames(1);
@@ -301,7 +301,7 @@ public class AppTests {
     }
 
     [Fact]
-    public void J15_messages_show_with_a_sound_and_send_their_callback_once() {
+    public void Messages_show_with_a_sound_and_send_their_callback_once() {
         Host.start();
         Host.run("open food_edit_list", "tap food_edit_list showAddFood");
         var panel = Host.find("add_food_panel");

@@ -24,7 +24,7 @@ public class CatTests {
     }
 
     [Fact]
-    public void J16_random_animation_keeps_track_0_going_without_repeats() {
+    public void Random_animation_keeps_track_0_going_without_repeats() {
         var names = started("lisping_cat", 8);
         Assert.True(names.Count > 5);
         Assert.All(names, n => Assert.Contains(n, new[] { "idle", "blink", "wave" }));
@@ -44,7 +44,7 @@ public class CatTests {
     }
 
     [Fact]
-    public void J17_sequence_animation_plays_in_order_and_round_again() {
+    public void Sequence_animation_plays_in_order_and_round_again() {
         var order = new[] { "idle", "blink", "wave" };
         var names = started("sequence_cat", 6);
         Assert.True(names.Count > 4);
@@ -55,14 +55,14 @@ public class CatTests {
     }
 
     [Fact]
-    public void J18_slot_properties_colour_the_slot_and_clear_its_attachment_at_start() {
+    public void Slot_properties_colour_the_slot_and_clear_its_attachment_at_start() {
         Assert.Null(hat.Attachment);
         Assert.Equal((1f, 0.5f, 0.5f, 1f), (hat.r, hat.g, hat.b, hat.a));
         Assert.Equal("cap", skeleton("sequence_cat").skeleton.FindSlot("hat").Attachment);
     }
 
     [Fact]
-    public void J19_broadcast_event_reaches_the_other_fsms() {
+    public void Broadcast_event_reaches_the_other_fsms() {
         Host.run("event FSM BROADCAST");
         Assert.Equal(("idle", "got_ping"), (cat, receiver));
     }
@@ -86,13 +86,13 @@ public class CatTests {
     }
 
     [Fact]
-    public void J20_finish_fsm_stops_it() {
+    public void Finish_fsm_stops_it() {
         Host.run("event FSM FINISH", "event FSM IDLE");
         Assert.Equal("(stopped)", cat);
     }
 
     [Fact]
-    public void J21_forward_all_events_forwards_and_eats_all_but_the_listed() {
+    public void Forward_all_events_forwards_and_eats_all_but_the_listed() {
         Host.run("event FSM FORWARD_ALL", "event FSM HELLO", "event FSM SLOT");
         Assert.Equal(("forward_all", "got_hello"), (cat, receiver));
         Host.run("event FSM IDLE");
@@ -107,7 +107,7 @@ public class CatTests {
     }
 
     [Fact]
-    public void J22_forward_event_forwards_only_the_listed() {
+    public void Forward_event_forwards_only_the_listed() {
         Host.run("event FSM FORWARD", "event FSM HELLO", "event FSM PING", "event FSM BONE");
         Assert.Equal(("forward", "got_ping"), (cat, receiver));
         Host.run("event FSM SLOT");
@@ -115,7 +115,7 @@ public class CatTests {
     }
 
     [Fact]
-    public void J23_spine_event_action_stores_the_names_and_sends_the_keyed_event() {
+    public void Spine_event_action_stores_the_names_and_sends_the_keyed_event() {
         var listen = action<SpineEventAction>("spine_event");
         Host.run("event FSM SPINE_EVENT");
         skeleton().state.SetAnimation(0, "wave", false);
@@ -142,7 +142,7 @@ public class CatTests {
     }
 
     [Fact]
-    public void J24_spine_event_condition_sends_its_event_when_the_filter_matches() {
+    public void Spine_event_condition_sends_its_event_when_the_filter_matches() {
         Host.run("event FSM SPINE_CONDITION");
         skeleton().state.SetAnimation(0, "wave", false);
         Engine.RunSeconds(0.3f);
@@ -182,7 +182,7 @@ public class CatTests {
     }
 
     [Fact]
-    public void J25_bone_action_copies_the_set_values_and_leaves_none_alone() {
+    public void Bone_action_copies_the_set_values_and_leaves_none_alone() {
         var bone = Host.get<SkeletonUtilityBone>("bone");
         bone.scale = true;
         Host.run("event FSM BONE");
@@ -195,7 +195,7 @@ public class CatTests {
     }
 
     [Fact]
-    public void J26_slot_action_sets_the_attachment_after_its_delay() {
+    public void Slot_action_sets_the_attachment_after_its_delay() {
         Host.run("event FSM SLOT");
         Assert.Null(hat.Attachment);
         Engine.RunSeconds(1);

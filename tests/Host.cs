@@ -11,7 +11,7 @@ using Xunit;
 
 /// <summary>Each test starts the scene that example/ builds, on a fresh data folder.</summary>
 static class Host {
-    /// <summary>The app's requests go through a proxy on loopback; J12 starts the web service there.</summary>
+    /// <summary>The app's requests go through a proxy on loopback; the surprise-link test starts the web service there.</summary>
     public static readonly int proxy_port = free_port();
 
     [ModuleInitializer]
